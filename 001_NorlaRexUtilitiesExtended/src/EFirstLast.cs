@@ -1,0 +1,9 @@
+namespace NorlaRex.Utilities.Extended
+{
+	    public enum EFirstLast
+    {
+        First,
+        Last,
+        Both
+    }
+}
