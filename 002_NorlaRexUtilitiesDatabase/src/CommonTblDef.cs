@@ -400,9 +400,9 @@ namespace NorlaRex.Utilities.Database
                     }
                 }
 
-                UKAdded = adoRecordSet.Fields[uniqueKeyField].Value;
-
                 adoRecordSet.Update(System.Type.Missing, System.Type.Missing);
+
+                UKAdded = adoRecordSet.Fields[uniqueKeyField].Value;
                 adoRecordSet.Close();
                 adoConnection.Close();
             }
@@ -434,7 +434,7 @@ namespace NorlaRex.Utilities.Database
                 adoConnection.Open(conn_Str.Transforme_Cnc_Ini(), "", "", -1);
                 adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, -1);
 
-                if (adoRecordSet.RecordCount > 1)
+                if (adoRecordSet.RecordCount >= 1)
                 {
                     while (!adoRecordSet.EOF)
                     {
@@ -526,8 +526,8 @@ namespace NorlaRex.Utilities.Database
                     }
                 }
 
-                UKValue = adoRecordSet.Fields[uniqueKeyField].Value;
                 adoRecordSet.Update(System.Type.Missing, System.Type.Missing);
+                UKValue = adoRecordSet.Fields[uniqueKeyField].Value;
                 
                 adoRecordSet.Close();
                 adoConnection.Close();
@@ -557,7 +557,7 @@ namespace NorlaRex.Utilities.Database
                 adoConnection.Open(conn_Str.Transforme_Cnc_Ini(), "", "", -1);
                 adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, -1);
 
-                if (adoRecordSet.RecordCount > 1)
+                if (adoRecordSet.RecordCount >= 1)
                 {
                     while (!adoRecordSet.EOF)
                     {
