@@ -64,12 +64,12 @@ namespace ADODB
 
     public enum ConnectOptionEnum
     {
-        adConnectUnspecified = -1
+        adConnectUnspecified
     }
 
     public enum CommandTypeEnum
     {
-        adCmdUnspecified = -1,
+        adCmdUnspecified,
         adCmdText
     }
 
