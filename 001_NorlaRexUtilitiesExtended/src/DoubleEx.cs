@@ -20,6 +20,8 @@ namespace NorlaRex.Utilities.Extended
         /// <returns>La valeur arrondi</returns>
         public static int Arrondi(this double dbl)
         {
+            if (dbl < 0)
+                return -(-dbl).Arrondi();
             if (((int)dbl) % 2 == 0)
             {
                 if (dbl - (int)dbl > 0.5)

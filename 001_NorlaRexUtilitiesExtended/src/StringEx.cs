@@ -345,7 +345,7 @@ namespace NorlaRex.Utilities.Extended
             Array.Reverse(sChar);
             string sRev = new string(sChar);
             int nPosEnd = sRev.IndexOf("\\");
-            sRev = sRev.Substring(0, nPosEnd);
+            sRev = nPosEnd < 0 ? sRev : sRev.Substring(0, nPosEnd);
             sChar = sRev.ToCharArray();
             Array.Reverse(sChar);
             return new string(sChar);
@@ -363,7 +363,7 @@ namespace NorlaRex.Utilities.Extended
             Array.Reverse(sChar);
             string sRev = new string(sChar);
             int nPosEnd = sRev.IndexOf("\\");
-            sRev = sRev.Substring(nPosEnd);
+            sRev = nPosEnd < 0 ? string.Empty : sRev.Substring(nPosEnd);
             sChar = sRev.ToCharArray();
             Array.Reverse(sChar);
             return new string(sChar);
@@ -379,7 +379,7 @@ namespace NorlaRex.Utilities.Extended
         {
             #region Check Date
             return str.Replace("<[NOW]>", DateTime.Now.ToString()).
-                Replace("<[NOWDATE]>", DateTime.Now.ToString("")).
+                Replace("<[NOWDATE]>", DateTime.Now.ToString("d")).
                 Replace("<[NOWDATESQLDMY]>", DateTime.Now.ToString("dd-MM-yyyy")).
                 Replace("<[NOWDATESQL]>", DateTime.Now.ToString("yyyy-MM-dd")).
                 Replace("<[NOWDATESQL-1]>", DateTime.Now.Subtract(new TimeSpan(365, 0, 0, 0)).ToString("yyyy-MM-dd")).
@@ -536,6 +536,7 @@ namespace NorlaRex.Utilities.Extended
             string result = @"[^\w{0} ]";
             string removeOptional = "";
             if(!removeArobase) { removeOptional += @"\@"; }
+            if(!removeMoins) { removeOptional += @"\-"; }
             if(!removePoint) { removeOptional += "."; }
 
             result = string.Format(result, removeOptional);
@@ -912,9 +913,9 @@ namespace NorlaRex.Utilities.Extended
         {
             str = str.RestrictOneBlank();
             string strToRep = string.Format("{0} as [{1}]", FieldName, Alias);
-            str = str.ToUpper().Replace(strToRep.ToUpper(), FieldName.ToUpper());
+            str = Regex.Replace(str, Regex.Escape(strToRep), m => FieldName, RegexOptions.IgnoreCase);
             strToRep = string.Format("{0} as {1}", FieldName, Alias);
-            str = str.ToUpper().Replace(strToRep.ToUpper(), FieldName.ToUpper());
+            str = Regex.Replace(str, Regex.Escape(strToRep), m => FieldName, RegexOptions.IgnoreCase);
             return str;
         }
 

@@ -34,6 +34,7 @@ namespace NorlaRex.Utilities.Tests
             Assert.Equal(2, 2.5.Arrondi());
             Assert.Equal(4, 3.5.Arrondi());
             Assert.Equal(3, 2.6.Arrondi());
+            Assert.Equal(-3, (-2.7).Arrondi());
         }
 
         [Fact]
@@ -47,6 +48,8 @@ namespace NorlaRex.Utilities.Tests
             Assert.Equal("*.*", filter);
             Assert.Equal("b", @"C:\a\b".GetChildDirectory());
             Assert.Equal(@"C:\a\", @"C:\a\b".GetDirectory());
+            Assert.Equal("file.txt", "file.txt".GetChildDirectory());
+            Assert.Equal("", "file.txt".GetDirectory());
             Assert.Equal(@"C:\a\", @"C:\a".Check_End_Directory());
             Assert.Equal(@"C:\a", @"C:\a\".Check_End_Directory(false));
             Assert.Equal("txt", "a.b.txt".ExtractFileExt());
@@ -195,7 +198,7 @@ namespace NorlaRex.Utilities.Tests
             Assert.Equal("a@b.c", "a@b.c!".RemoveNoAlphaNumeric(false, true, false));
             Assert.Equal("abc", "a@b.c!".RemoveNoAlphaNumeric());
             Assert.Equal("&lt;a href=&#039;x&#039;&gt;&amp;&quot;", "<a href='x'>&\"".Replace_Illegal_CarHtml());
-            Assert.Equal("SELECT NOM FROM T", "SELECT Nom  as  [Name] FROM T".ReplaceFieldAlias("Nom", "Name"));
+            Assert.Equal("SELECT Nom FROM T", "SELECT Nom  as  [Name] FROM T".ReplaceFieldAlias("Nom", "Name"));
         }
 
         [Fact]
