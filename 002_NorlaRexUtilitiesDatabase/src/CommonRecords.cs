@@ -402,13 +402,14 @@ namespace NorlaRex.Utilities.Database
                         LockType, (int)CommandTypeEnum.adCmdUnspecified);
                 }
 
-                foreach (KeyValuePair<string, dynamic> kvp in cr.Fields)
+                while (!ADORS.EOF)
                 {
                     if (ADORS.Fields[uniqueKeyName].Value.ToString().Equals(uniqueKeyValue.ToString()) == true)
                     {
                         ADORS.Delete(AffectEnum.adAffectCurrent);
                         break;
                     }
+                    ADORS.MoveNext();
                 }
                 ADORS.Update();
 
@@ -552,6 +553,7 @@ namespace NorlaRex.Utilities.Database
             if (itemToConvert == null)
                 itemToConvert = "";
 
+            dynamic itemOriginal = itemToConvert;
             if (itemToConvert.GetType() != typeof(string))
             {
                 itemToConvert = itemToConvert.ToString();
@@ -574,7 +576,9 @@ namespace NorlaRex.Utilities.Database
                         //Indicates an eight-byte signed integer (DBTYPE_I8).
                     case DataTypeEnum.adUnsignedBigInt:
                         //Indicates an eight-byte, unsigned integer (DBTYPE_UI8).
-                        itemConverted = int.Parse(valInString);
+                    case DataTypeEnum.adUnsignedInt:
+                        //Indicates a four-byte, unsigned integer (DBTYPE_UI4).
+                        itemConverted = long.Parse(valInString);
                         break;
 
                     case DataTypeEnum.adBSTR:
@@ -644,8 +648,6 @@ namespace NorlaRex.Utilities.Database
                         //Indicates a one-byte unsigned integer (DBTYPE_UI1).
                     case DataTypeEnum.adUnsignedSmallInt:
                         //Indicates a two-byte unsigned integer (DBTYPE_UI2).
-                    case DataTypeEnum.adUnsignedInt:
-                        //Indicates a four-byte, unsigned integer (DBTYPE_UI4).
                         itemConverted = int.Parse(valInString);
                         break;
 
@@ -689,11 +691,11 @@ namespace NorlaRex.Utilities.Database
                     //Indicates a binary value (Parameter object only).
                     case DataTypeEnum.adArray:
                     //Used in conjunction with another data type constant to indicate that the data is a safe array of that other type (DBTYPE_ARRAY).
-                        itemConverted = "adVariant";
+                        itemConverted = itemOriginal;
                         break;
 
                     default:
-                        itemConverted = "Inconnu";
+                        itemConverted = itemOriginal;
                         break;
                 }
                 return true;

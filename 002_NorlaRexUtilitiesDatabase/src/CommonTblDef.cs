@@ -45,6 +45,8 @@ namespace NorlaRex.Utilities.Database
                     liste.Add(string.Format("{0}", adoRecordSet.Fields["TABLE_NAME"].Value));
                     adoRecordSet.MoveNext();
                 }
+                adoRecordSet.Close();
+                adoConnection.Close();
                 return liste.Contains(tableName);
             }
             catch (Exception e)
@@ -74,6 +76,7 @@ namespace NorlaRex.Utilities.Database
                 cmd.ActiveConnection = cnn;
                 Object recordsAffected;
                 cmd.Execute(out recordsAffected, System.Reflection.Missing.Value);
+                cnn.Close();
 
                 return true;
             }catch(Exception e)
@@ -145,6 +148,8 @@ namespace NorlaRex.Utilities.Database
                     
                     CFD_List.Add(c);
                 }
+                adoRecordSet.Close();
+                adoConnection.Close();
             }
             catch (Exception e)
             {
@@ -313,6 +318,7 @@ namespace NorlaRex.Utilities.Database
             catch (Exception e)
             {
                 adoConnection.Close();
+                throw;
             }
 
         }
@@ -409,6 +415,7 @@ namespace NorlaRex.Utilities.Database
             catch (Exception e)
             {
                 adoConnection.Close();
+                throw;
             }
 
         }
@@ -535,6 +542,7 @@ namespace NorlaRex.Utilities.Database
             catch (Exception e)
             {
                 adoConnection.Close();
+                throw;
             }
         }
 
@@ -583,6 +591,7 @@ namespace NorlaRex.Utilities.Database
             catch (Exception e)
             {
                 adoConnection.Close();
+                throw;
             }
 
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 namespace NorlaRex.Utilities.Database
 {
@@ -32,7 +33,8 @@ namespace NorlaRex.Utilities.Database
         {
             try
             {
-                int s = this._SQL.IndexOf("from", StringComparison.OrdinalIgnoreCase);
+                Match fromMatch = Regex.Match(this._SQL, @"\bfrom\b", RegexOptions.IgnoreCase);
+                int s = fromMatch.Success ? fromMatch.Index : -1;
                 if (s == -1)
                 {
                     return "";
@@ -48,7 +50,7 @@ namespace NorlaRex.Utilities.Database
                 }
                 else
                 {
-                    e = c.IndexOf(" ");
+                    e = c.IndexOfAny(new[] { ' ', '\t', '\r', '\n' });
                     if (e == -1)
                     {
                         e = c.IndexOf(";");

@@ -49,6 +49,8 @@ namespace NorlaRex.Utilities.Tests
             Assert.Equal("Villes", new SQLBuilder("select Nom from Villes where ID = 1").GetTableName());
             Assert.Equal("[Ma Table]", new SQLBuilder("SELECT * FROM [Ma Table] WHERE x = 1").GetTableName());
             Assert.Equal("Villes", new SQLBuilder("SELECT * FROM Villes;").GetTableName());
+            Assert.Equal("Villes", new SQLBuilder("SELECT *\r\nFROM Villes\r\nWHERE ID = 1").GetTableName());
+            Assert.Equal("Villes", new SQLBuilder("SELECT Nom, DateFrom FROM Villes").GetTableName());
             Assert.Equal("", new SQLBuilder("SELECT 1").GetTableName());
             Assert.Equal("", new SQLBuilder().GetTableName());
         }
@@ -146,9 +148,9 @@ namespace NorlaRex.Utilities.Tests
         {
             string cnc = NewDatabase();
 #pragma warning disable CS0618
-            Assert.True(new CommonRecords("SELECT * FROM Villes WHERE ID = 1", cnc, false, lockType: LockTypeEnum.adLockOptimistic).Delete(Record("ID", 1), "ID", 1));
+            Assert.True(new CommonRecords(AllCities, cnc, false, lockType: LockTypeEnum.adLockOptimistic).Delete(Record("ID", 2), "ID", 2));
 #pragma warning restore CS0618
-            Assert.Equal(new object[] { 2 }, Rows(cnc).Select(r => (object)r.Fields["ID"]));
+            Assert.Equal(new object[] { 1 }, Rows(cnc).Select(r => (object)r.Fields["ID"]));
 
             NewDatabase(cnc);
             string msg = "";
@@ -185,6 +187,12 @@ namespace NorlaRex.Utilities.Tests
             Assert.Equal(new DateTime(2024, 1, 31), value);
             records.ConvertForADO(rs.Fields["Nom"], null, ref value);
             Assert.Equal(DBNull.Value, value);
+            Assert.True(CommonTblDef.ExecuteCmd(cnc, "CREATE TABLE Codes (ID integer PRIMARY KEY, Code uniqueidentifier, Total bigint)", ref msg), msg);
+            rs.Open("SELECT * FROM Codes", connection, CursorTypeEnum.adOpenStatic, LockTypeEnum.adLockReadOnly, -1);
+            records.ConvertForADO(rs.Fields["Code"], "6f9619ff-8b86-d011-b42d-00c04fc964ff", ref value);
+            Assert.Equal("6f9619ff-8b86-d011-b42d-00c04fc964ff", value);
+            records.ConvertForADO(rs.Fields["Total"], "5000000000", ref value);
+            Assert.Equal(5000000000L, value);
             connection.Close();
         }
 
@@ -247,6 +255,11 @@ namespace NorlaRex.Utilities.Tests
             Assert.Equal(7.25m, mons.Fields["Prix"]);
             Assert.Equal(true, mons.Fields["Actif"]);
             Assert.Equal(DBNull.Value, mons.Fields["CP"]);
+
+            var doublon = new Dictionary<string, dynamic> { { "ID", 1 }, { "Nom", "Doublon" } };
+            Assert.ThrowsAny<Exception>(() => new CommonTblDef().AddOneRecord(AllCities, cnc, doublon));
+            Assert.ThrowsAny<Exception>(() => new CommonTblDef().AddOneRecord(AllCities, cnc, doublon, "ID", ref added));
+            Assert.Equal(3, Rows(cnc).Count);
         }
 
         [Fact]
@@ -267,7 +280,7 @@ namespace NorlaRex.Utilities.Tests
             Assert.Equal("Mons", Rows(cnc)[2].Fields["Nom"]);
 
             key = "98";
-            new CommonTblDef().UpdateOneRecord(AllCities, cnc, new Dictionary<string, dynamic> { { "Nom", "Arlon" } }, "ID", ref key);
+            Assert.ThrowsAny<Exception>(() => new CommonTblDef().UpdateOneRecord(AllCities, cnc, new Dictionary<string, dynamic> { { "Nom", "Arlon" } }, "ID", ref key));
             Assert.Equal(3, Rows(cnc).Count);
         }
 
@@ -279,6 +292,7 @@ namespace NorlaRex.Utilities.Tests
             Assert.Equal(new object[] { 2 }, Rows(cnc).Select(r => (object)r.Fields["ID"]));
             new CommonTblDef().DelOneRecord(AllCities, cnc, "ID", "7");
             Assert.Single(Rows(cnc));
+            Assert.ThrowsAny<Exception>(() => new CommonTblDef().DelOneRecord("SELECT * FROM Ville", cnc, "ID", "2"));
         }
 
         [Fact]
