@@ -90,7 +90,6 @@ namespace NorlaRex.Utilities.Database
         {
             ADODB.Recordset adoRecordSet = new ADODB.Recordset();
             ADODB.Connection adoConnection = new ADODB.Connection();
-            string message = string.Empty;
             try
             {
                 CFD_List = new List<CommonFieldDef>();
@@ -136,7 +135,6 @@ namespace NorlaRex.Utilities.Database
                         adoRecordSet.Fields[i].DefinedSize,
                         adoRecordSet.Fields[i].NumericScale,
                         i);
-                    message += string.Format("Name : {0} Type : {1} \n", adoRecordSet.Fields[i].Name, adoRecordSet.Fields[i].Type);
                     if (!adoRecordSet.EOF)
                     {
                         c.FirstValue = adoRecordSet.Fields[i].Value;
@@ -431,7 +429,7 @@ namespace NorlaRex.Utilities.Database
         /// <param name="addIfMissing">booléen indiquant si l'enregistrement doit être créé s'il n'existe pas</param>
         public void UpdateOneRecord(string sQL_Cmd, string conn_Str, Dictionary<string, dynamic> FieldsToUpdate, string uniqueKeyField, ref dynamic UKValue, bool addIfMissing = false)
         {
-            bool found = true;
+            bool missing = true;
             ADODB.Recordset adoRecordSet = new ADODB.Recordset();
             ADODB.Connection adoConnection = new ADODB.Connection();
             try
@@ -447,14 +445,14 @@ namespace NorlaRex.Utilities.Database
                     {
                         if (string.Format("{0}",adoRecordSet.Fields[uniqueKeyField].Value) == UKValue)
                         {
-                            found = false;
+                            missing = false;
                             break;
                         }
                         adoRecordSet.MoveNext();
                     }
                 }
 
-                if (found && addIfMissing)
+                if (missing && addIfMissing)
                 {
                     adoRecordSet.AddNew(System.Type.Missing, System.Type.Missing);
                 }
@@ -555,7 +553,7 @@ namespace NorlaRex.Utilities.Database
         /// <param name="UKValue">La valeur de l'index du champ à supprimer</param>
         public void DelOneRecord(string sQL_Cmd, string conn_Str, string uniqueKeyField, dynamic UKValue)
         {
-            bool found = true;
+            bool missing = true;
             ADODB.Recordset adoRecordSet = new ADODB.Recordset();
             ADODB.Connection adoConnection = new ADODB.Connection();
             try
@@ -571,14 +569,14 @@ namespace NorlaRex.Utilities.Database
                     {
                         if (string.Format("{0}", adoRecordSet.Fields[uniqueKeyField].Value) == UKValue)
                         {
-                            found = false;
+                            missing = false;
                             break;
                         }
                         adoRecordSet.MoveNext();
                     }
                 }
 
-                if (!found)
+                if (!missing)
                 {
                     adoRecordSet.Delete(AffectEnum.adAffectCurrent);
                 }
