@@ -64,12 +64,12 @@ namespace ADODB
 
     public enum ConnectOptionEnum
     {
-        adConnectUnspecified
+        adConnectUnspecified = -1
     }
 
     public enum CommandTypeEnum
     {
-        adCmdUnspecified,
+        adCmdUnspecified = -1,
         adCmdText
     }
 

@@ -38,7 +38,7 @@ namespace NorlaRex.Utilities.Database
                 adoConnection.ConnectionString = conn_Str.Transforme_Cnc_Ini();
                 List<string> liste = new List<string>();
 
-                adoConnection.Open("","","",-1);
+                adoConnection.Open("","","",(int)ConnectOptionEnum.adConnectUnspecified);
                 adoRecordSet = adoConnection.OpenSchema(SchemaEnum.adSchemaTables,System.Type.Missing,System.Type.Missing);
                 while (!(adoRecordSet.EOF))
                 {
@@ -68,7 +68,7 @@ namespace NorlaRex.Utilities.Database
             {
                 ADODB.Connection cnn = new ADODB.Connection();
                 cnn.ConnectionString = conn_Str.Transforme_Cnc_Ini();
-                cnn.Open("", "", "", -1);
+                cnn.Open("", "", "", (int)ConnectOptionEnum.adConnectUnspecified);
 
                 ADODB.Command cmd = new ADODB.Command();
                 cmd.CommandType = CommandTypeEnum.adCmdText;
@@ -96,8 +96,8 @@ namespace NorlaRex.Utilities.Database
 
                 conn_Str = conn_Str.Transforme_Cnc_Ini();
 
-                adoConnection.Open(conn_Str, "", "", -1);
-                adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockReadOnly, -1);
+                adoConnection.Open(conn_Str, "", "", (int)ConnectOptionEnum.adConnectUnspecified);
+                adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockReadOnly, (int)CommandTypeEnum.adCmdUnspecified);
 
                 //Si on defini un premier enregistrement où faire démarrer la lecture
                 bool firstMove = (UKValue != null) && (adoRecordSet.RecordCount >= 1);
@@ -265,8 +265,8 @@ namespace NorlaRex.Utilities.Database
             {
                 CFD_List = new List<CommonFieldDef>();
 
-                adoConnection.Open(conn_Str.Transforme_Cnc_Ini(), "", "", -1);
-                adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic,-1);
+                adoConnection.Open(conn_Str.Transforme_Cnc_Ini(), "", "", (int)ConnectOptionEnum.adConnectUnspecified);
+                adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic,(int)CommandTypeEnum.adCmdUnspecified);
 
                 adoRecordSet.AddNew(System.Type.Missing, System.Type.Missing);
 
@@ -338,8 +338,8 @@ namespace NorlaRex.Utilities.Database
             {
                 CFD_List = new List<CommonFieldDef>();
 
-                adoConnection.Open(conn_Str.Transforme_Cnc_Ini(), "", "", -1);
-                adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, -1);
+                adoConnection.Open(conn_Str.Transforme_Cnc_Ini(), "", "", (int)ConnectOptionEnum.adConnectUnspecified);
+                adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, (int)CommandTypeEnum.adCmdUnspecified);
 
                 adoRecordSet.AddNew(System.Type.Missing, System.Type.Missing);
 
@@ -436,8 +436,8 @@ namespace NorlaRex.Utilities.Database
             {
                 CFD_List = new List<CommonFieldDef>();
 
-                adoConnection.Open(conn_Str.Transforme_Cnc_Ini(), "", "", -1);
-                adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, -1);
+                adoConnection.Open(conn_Str.Transforme_Cnc_Ini(), "", "", (int)ConnectOptionEnum.adConnectUnspecified);
+                adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, (int)CommandTypeEnum.adCmdUnspecified);
 
                 if (adoRecordSet.RecordCount >= 1)
                 {
@@ -560,8 +560,8 @@ namespace NorlaRex.Utilities.Database
             {
                 CFD_List = new List<CommonFieldDef>();
 
-                adoConnection.Open(conn_Str.Transforme_Cnc_Ini(), "", "", -1);
-                adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, -1);
+                adoConnection.Open(conn_Str.Transforme_Cnc_Ini(), "", "", (int)ConnectOptionEnum.adConnectUnspecified);
+                adoRecordSet.Open(sQL_Cmd, adoConnection, ADODB.CursorTypeEnum.adOpenStatic, ADODB.LockTypeEnum.adLockOptimistic, (int)CommandTypeEnum.adCmdUnspecified);
 
                 if (adoRecordSet.RecordCount >= 1)
                 {
