@@ -100,7 +100,7 @@ namespace NorlaRex.Utilities.Database
 
                 string Liste_de_champs_de_la_table = rs.Fields["COLUMN_NAME"].Value.ToString();                          // (nvarchar) Le nom du champ
                 string Type_de_chaque_champ = rs.Fields["DATA_TYPE"].Value.ToString();                                   // (smallint) Le type du champ
-                string STRING = rs.Fields["TABLE_NAME"].Value.ToString();                                                // (nvarchar) Le nom de la table parent de ce champ (Reprendre SQL et enlever TOP 1 *)
+                string TABLE_NAME = rs.Fields["TABLE_NAME"].Value.ToString();                                            // (nvarchar) Le nom de la table parent de ce champ (Reprendre SQL et enlever TOP 1 *)
                 string TABLE_CATALOG = rs.Fields["TABLE_CATALOG"].Value.ToString();                                      // (nvarchar) Doit etre equal à la base de donnee CAT (Reprendre SQL et enlever TOP 1 *)
                 string TABLE_SCHEMA = rs.Fields["TABLE_SCHEMA"].Value.ToString();                                        // (nvarchar) Doit etre equal à la base de donnee schema (Reprendre SQL et enlever TOP 1 *)
 
