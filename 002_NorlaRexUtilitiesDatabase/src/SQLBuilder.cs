@@ -42,7 +42,7 @@ namespace NorlaRex.Utilities.Database
 
                 int e = 0;
 
-                var c = this._SQL.Substring((s + 4));
+                var c = this._SQL.Substring(s + fromMatch.Length);
                 c = c.TrimStart();
                 if (c.StartsWith("["))//if start with [
                 {
