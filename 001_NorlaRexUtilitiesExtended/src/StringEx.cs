@@ -139,7 +139,7 @@ namespace NorlaRex.Utilities.Extended
                 }
                 return string.Format(MASK, str1, (num + 1));
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return str;
             }
@@ -544,7 +544,7 @@ namespace NorlaRex.Utilities.Extended
             {
                 return System.Text.RegularExpressions.Regex.Replace(strIn, result, "");
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 return string.Empty;
             }

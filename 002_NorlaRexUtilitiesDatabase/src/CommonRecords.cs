@@ -193,7 +193,7 @@ namespace NorlaRex.Utilities.Database
                 {
                     CurrentID = ADORS.Fields[_KeyName].Value;
                 }
-                catch (COMException ex)
+                catch (COMException)
                 {
                 }
                 if (withClose)
@@ -259,7 +259,7 @@ namespace NorlaRex.Utilities.Database
                 {
                     CurrentID = ADORS.Fields[_KeyName].Value;
                 }
-                catch (COMException ex)
+                catch (COMException)
                 {
                     // Pas d'incrément
                 }
@@ -419,7 +419,7 @@ namespace NorlaRex.Utilities.Database
                     ADOConn.Close();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 if (withClose)
                 {
@@ -526,7 +526,7 @@ namespace NorlaRex.Utilities.Database
                 {
                     CurrentID = ADORS.Fields[_KeyName].Value;
                 }
-                catch (COMException ex)
+                catch (COMException)
                 {
                     // Pas d'incrément
                 }
@@ -765,7 +765,7 @@ namespace NorlaRex.Utilities.Database
                 {
                     CurrentID = ADORS.Fields[_KeyName].Value;
                 }
-                catch (COMException ex)
+                catch (COMException)
                 {
                     // Pas d'incrément
                 }

@@ -49,14 +49,14 @@ namespace NorlaRex.Utilities.Database
                 adoConnection.Close();
                 return liste.Contains(tableName);
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 try
                 {
                     adoRecordSet.Close();
                     adoConnection.Close();
                 }
-                catch (Exception ex) { }
+                catch (Exception) { }
                 return false;
             }
         }
@@ -149,7 +149,7 @@ namespace NorlaRex.Utilities.Database
                 adoRecordSet.Close();
                 adoConnection.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 adoConnection.Close();
                 throw;
@@ -313,7 +313,7 @@ namespace NorlaRex.Utilities.Database
                 adoRecordSet.Close();
                 adoConnection.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 adoConnection.Close();
                 throw;
@@ -410,7 +410,7 @@ namespace NorlaRex.Utilities.Database
                 adoRecordSet.Close();
                 adoConnection.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 adoConnection.Close();
                 throw;
@@ -537,7 +537,7 @@ namespace NorlaRex.Utilities.Database
                 adoRecordSet.Close();
                 adoConnection.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 adoConnection.Close();
                 throw;
@@ -586,7 +586,7 @@ namespace NorlaRex.Utilities.Database
                 adoRecordSet.Close();
                 adoConnection.Close();
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 adoConnection.Close();
                 throw;
