@@ -338,7 +338,7 @@ namespace NorlaRex.Utilities.Extended
         /// Récupère le répertoire d'un chemin en retournant le nom du répertoire parent
         /// </summary>
         /// <param name="Str">Chemin de la source</param>
-        static public string GetChildDirectory(this string @Str)
+        static public string GetChildDirectory(this string Str)
         {
             #region Depuis Class_Compta_Outil
             char[] sChar = Str.ToCharArray();
@@ -356,7 +356,7 @@ namespace NorlaRex.Utilities.Extended
         /// Recupère le chemin de la source au niveau du répertoire
         /// </summary>
         /// <param name="Str">Chemin de la source</param>
-        static public string GetDirectory(this string @Str)
+        static public string GetDirectory(this string Str)
         {
             #region Depuis Class_Compta_Outil
             char[] sChar = Str.ToCharArray();
@@ -393,14 +393,14 @@ namespace NorlaRex.Utilities.Extended
 
         static public ETypeOfApplication GetTypeOfApplication(this string str)
         {
-            string greenRules = ConfigurationManager.AppSettings["typeOfApplication"];
-            if (!string.IsNullOrEmpty(greenRules))
+            string typeOfApplication = ConfigurationManager.AppSettings["typeOfApplication"];
+            if (!string.IsNullOrEmpty(typeOfApplication))
             {
-                if (greenRules.Equals("WEB", StringComparison.OrdinalIgnoreCase))
+                if (typeOfApplication.Equals("WEB", StringComparison.OrdinalIgnoreCase))
                 {
                     return ETypeOfApplication.WEB;
                 }
-                else if (greenRules.Equals("WINFORM", StringComparison.OrdinalIgnoreCase))
+                else if (typeOfApplication.Equals("WINFORM", StringComparison.OrdinalIgnoreCase))
                 {
                     return ETypeOfApplication.WINFORM;
                 }
