@@ -124,14 +124,14 @@ namespace NorlaRex.Utilities.Extended
                     }
                 }
                 string str1 = str.Left(deb);
-                string MASK = string.Format("{{1");
+                string MASK = "{1";
                 for (int i = 0; i < str.Length - deb; i++)
                 {
                     MASK = i == 0 ? MASK + ":0" : MASK + "0";
                 }
                 if (str.Length == deb)
                 {
-                    MASK = string.Format("{{0}}");
+                    MASK = "{0}";
                 }
                 else
                 {
@@ -494,7 +494,7 @@ namespace NorlaRex.Utilities.Extended
             str_return = str_return.Replace("û".ToUpper(), "U");
             str_return = str_return.Replace("ô".ToUpper(), "O");
             str_return = str_return.Replace("ö".ToUpper(), "O");
-            str_return = str_return.Replace("-".ToUpper(), " ");
+            str_return = str_return.Replace("-", " ");
             str_return = str_return.Replace("'", "_"); // rendre conforme a l'utilisation possible de ' dans les requetes sql
             str_return = str_return.Replace("\"", " "); // rendre conforme a l'utilisation possible de \" dans les requetes sql
             str_return = removeBlank ? str_return.Replace(" ", "") : str_return; // rendre conforme à l'utilisation dans les fichiers
@@ -625,7 +625,7 @@ namespace NorlaRex.Utilities.Extended
                 }
                 else if (str_Zoom == "BAS")
                 {
-                    int_Verif = (int)((double)int_Verif / (double)int_CheckSum).Arrondi();
+                    int_Verif = ((double)int_Verif / int_CheckSum).Arrondi();
                 }
             }
             int int_Verif1 = 1;
@@ -647,7 +647,7 @@ namespace NorlaRex.Utilities.Extended
                 }
                 else if (str_Zoom == "BAS")
                 {
-                    int_Verif1 = (int)((double)int_Verif1 / (double)int_CheckSum).Arrondi();
+                    int_Verif1 = ((double)int_Verif1 / int_CheckSum).Arrondi();
                 }
             }
             int int_Verif2 = 1;
@@ -669,7 +669,7 @@ namespace NorlaRex.Utilities.Extended
                 }
                 else if (str_Zoom == "BAS")
                 {
-                    int_Verif2 = (int)((double)int_Verif2 / (double)int_CheckSum).Arrondi();
+                    int_Verif2 = ((double)int_Verif2 / int_CheckSum).Arrondi();
                 }
             }
             return int_Verif1 ^ int_Verif ^ int_Verif2;
@@ -701,7 +701,7 @@ namespace NorlaRex.Utilities.Extended
         {
             #region Depuis Class_Compta_Outil
             byte[] bytes = System.Text.Encoding.UTF8.GetBytes(str);
-            return string.Format("{0}", Convert.ToBase64String(bytes, 0, bytes.Length));
+            return Convert.ToBase64String(bytes, 0, bytes.Length);
             #endregion
         }
 
@@ -724,8 +724,7 @@ namespace NorlaRex.Utilities.Extended
             string hex = "";
             foreach (char i in asciiString)
             {
-                int tmp = (int)i;
-                hex += string.Format("{0:x2}", Convert.ToUInt32(tmp.ToString()));
+                hex += string.Format("{0:x2}", (int)i);
             }
             return hex;
             #endregion

@@ -254,7 +254,7 @@ namespace NorlaRex.Utilities.Database
         /// </summary>
         public override string ToString()
         {
-            string formatedString = string.Format("\n");
+            string formatedString = "\n";
 
             foreach (KeyValuePair<string,dynamic> keyPair in Fields)
             {
