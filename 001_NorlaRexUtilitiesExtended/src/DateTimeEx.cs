@@ -21,8 +21,7 @@ namespace NorlaRex.Utilities.Extended
         /// <returns>Valeur pour insert dans la base</returns>
         public static object AssignCheckDBNull(this DateTime? data)
         {
-            var dnow = data.ToString();
-            if (string.IsNullOrEmpty(dnow))
+            if (string.IsNullOrEmpty(data.ToString()))
             {
                 return DBNull.Value;
             }

@@ -147,18 +147,13 @@ namespace NorlaRex.Utilities.Extended
 
         static public string[] ReDimPreserve(this string[] str, int length)
         {
-            string[] retour = null;
-
             string[] arr = new string[length];
 
             if (str != null)
             {
                 Array.Copy(str, arr, Math.Min(str.Length, arr.Length));
-                retour = arr;
             }
-            else
-                retour = arr;
-            return retour;
+            return arr;
         }
 
 
@@ -259,8 +254,7 @@ namespace NorlaRex.Utilities.Extended
 
         static public string[] SplitMultiToTable(this string str, string separator, bool extractNull = true)
         {
-            List<string> liste = new List<string>();
-            liste = str.SplitMulti(separator, extractNull);
+            List<string> liste = str.SplitMulti(separator, extractNull);
             string[] retour = new string[liste.Count];
             for (int i = 0; i < liste.Count; i++)
             {
@@ -682,7 +676,7 @@ namespace NorlaRex.Utilities.Extended
             bool bisdate = false;
             try
             {
-                DateTime dat = DateTime.Parse(str1);
+                DateTime.Parse(str1);
                 bisdate = true;
             }
             catch (Exception)
